@@ -75,6 +75,7 @@ namespace AdvanceRibbon10
         //************************
         public void LogEvent(string strMessage)
         {
+            System.Diagnostics.Trace.WriteLine(strMessage);
         }
 
         public void InitializeAdvanceRibbon(int nACAD_Ver, string strLicence)
