@@ -54,8 +54,7 @@ namespace Example
             plugin.InitializeAdvanceRibbon(24, strLicence);
 
             RibbonControl ribbon = new RibbonControl();
-            ribbon.Tabs.Add(new RibbonTab { Title = "Home" });
-            foreach (string strTitle in new[] { "AC: Model", "AC: Draft", "AC: Documents" })
+            foreach (string strTitle in new[] { "Home", "AC: Model", "AC: Draft", "AC: Documents" })
                 ribbon.Tabs.Add(new RibbonTab { Title = strTitle });
 
             RibbonPanel panel = new RibbonPanel();
