@@ -1,4 +1,6 @@
+using System;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 
 using Xunit;
@@ -20,12 +22,15 @@ namespace Tests
                 ElbeNia.IImageConvertor convertor = new ElbeNia.ImageConvertor();
                 convertor.CreateWMFFromHBitmap(strFile, bmp.GetHbitmap());
 
-                using (Bitmap read = new Bitmap(strFile))
+                using (Image read = Image.FromFile(strFile))
                 {
+                    Assert.Equal(ImageFormat.Wmf, read.RawFormat);
                     Assert.Equal(bmp.Size, read.Size);
-                    for (int i = 0; i < colors.Length; i++)
-                        Assert.Equal(colors[i].ToArgb(), read.GetPixel(i % 3, i / 3).ToArgb());
                 }
+                // The META_STRETCHDIB record's DIB ends before the 6-byte META_EOF: 32 bits a pixel, bottom row first.
+                byte[] wmf = File.ReadAllBytes(strFile);
+                for (int i = 0; i < colors.Length; i++)
+                    Assert.Equal(colors[i].ToArgb() & 0xFFFFFF, BitConverter.ToInt32(wmf, wmf.Length - 6 - (i / 3 + 1) * 12 + i % 3 * 4) & 0xFFFFFF);
             }
             File.Delete(strFile);
         }
