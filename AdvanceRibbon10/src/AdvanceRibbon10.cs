@@ -104,9 +104,7 @@ namespace AdvanceRibbon10
                     // In ACAD 2016 the ribbon fires the ItemInitialized event-handler too early, there are no tabs yet
                     if (nr_ribbons_advance() < 3)
                     {
-                        Autodesk.Windows.RibbonTabCollection tabs = Autodesk.Windows.ComponentManager.Ribbon.Tabs;
-
-                        tabs.CollectionChanged += TabCollectionChanged;
+                        Autodesk.Windows.ComponentManager.Ribbon.Tabs.CollectionChanged += TabCollectionChanged;
                         LogEvent("Ribbon initialized, WELVIDEX tabs are not loaded, waiting for them to be added");
                     }
                     else
@@ -202,7 +200,7 @@ namespace AdvanceRibbon10
                     return;
                 }    
 
-                // bIsActive is static and is never set to true in the shown code, so this branch
+                // bIsActive is static and is never set to true, so this branch
                 // always runs the parser and the return is never reached.
                 if (!bIsActive)
                     AdvanceRibbonParser();
@@ -256,12 +254,10 @@ namespace AdvanceRibbon10
                     }
                 }
 
-                Autodesk.Windows.RibbonTabCollection tabs = Autodesk.Windows.ComponentManager.Ribbon.Tabs;
-
                 // After a successful pass the parser stops listening for tab additions, so tabs
                 // added later are not filtered unless a TabActivated handler is still bound to one
                 // of them.
-                tabs.CollectionChanged -= TabCollectionChanged;
+                Autodesk.Windows.ComponentManager.Ribbon.Tabs.CollectionChanged -= TabCollectionChanged;
 
                 Autodesk.Windows.ComponentManager.Ribbon.ActiveTab = Autodesk.Windows.ComponentManager.Ribbon.Tabs[0];
 
