@@ -38,14 +38,15 @@ namespace ElbeNia
                 this.img.Save(bmp, System.Drawing.Imaging.ImageFormat.Bmp);
                 byte[] dib = bmp.ToArray();
                 short w = (short)this.img.Width, h = (short)this.img.Height;
-                int nDibWords = (dib.Length - 14) / 2;
+                // META_STRETCHDIB in words: size, function, raster operation, usage, 8 coordinates, and the DIB.
+                int nStretchDibWords = 14 + (dib.Length - 14) / 2;
                 // Placeable header: key, handle, bounds (0, 0, w, h), 96 units an inch, reserved, checksum of the words before it.
                 wmf.Write(0x9AC6CDD7); wmf.Write((short)0); wmf.Write(0); wmf.Write(w); wmf.Write(h); wmf.Write((short)96); wmf.Write(0); wmf.Write((short)(0x9AC6 ^ 0xCDD7 ^ w ^ h ^ 96));
                 // Metafile header: type 1, 9 words, version 3, size and largest record in words, no objects.
-                wmf.Write((short)1); wmf.Write((short)9); wmf.Write((short)0x300); wmf.Write(9 + 5 + 14 + nDibWords + 3); wmf.Write((short)0); wmf.Write(14 + nDibWords); wmf.Write((short)0);
+                wmf.Write((short)1); wmf.Write((short)9); wmf.Write((short)0x300); wmf.Write(9 + 5 + nStretchDibWords + 3); wmf.Write((short)0); wmf.Write(nStretchDibWords); wmf.Write((short)0);
                 // META_SETWINDOWEXT (h, w), META_STRETCHDIB (SRCCOPY, DIB_RGB_COLORS, source and destination h, w, 0, 0), META_EOF.
                 wmf.Write(5); wmf.Write((short)0x020C); wmf.Write(h); wmf.Write(w);
-                wmf.Write(14 + nDibWords); wmf.Write((short)0x0F43); wmf.Write(0x00CC0020); wmf.Write((short)0);
+                wmf.Write(nStretchDibWords); wmf.Write((short)0x0F43); wmf.Write(0x00CC0020); wmf.Write((short)0);
                 foreach (short v in new short[] { h, w, 0, 0, h, w, 0, 0 })
                     wmf.Write(v);
                 wmf.Write(dib, 14, dib.Length - 14);
